@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Microsoft.Win32;
 using System.Diagnostics;
+using com.velnovio.elredor.webplus.updater;
 
 namespace com.velnovio.elredor.webplus
 {

@@ -1,12 +1,16 @@
 using System;
 using System.Net.NetworkInformation;
 using System.Management;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace com.velnovio.elredor.webplus.updater
 {
     public static class GeneralHelper
     {
         public const String _DEFAULT_URL = "https://topup.example";
+
+        private const String _PASSKEY = "YOUR_PASS_KEY";
 
         public static string getMacAddress()
         {
@@ -47,6 +51,21 @@ namespace com.velnovio.elredor.webplus.updater
                 break;
             }
             return diskserial;
+        }
+
+        // Stored form: Base64 of the 16-byte AES IV followed by the AES-256-CBC encryption of the
+        // password's UTF-8 bytes, under the SHA-256 of _PASSKEY. Throws on null or malformed text.
+        public static string passdecrypt(string s)
+        {
+            byte[] data = Convert.FromBase64String(s);
+            byte[] iv = new byte[16];
+            Array.Copy(data, iv, 16);
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = new SHA256Managed().ComputeHash(Encoding.UTF8.GetBytes(_PASSKEY));
+                aes.IV = iv;
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 16, data.Length - 16));
+            }
         }
 
     }
