@@ -8,18 +8,18 @@ namespace com.velnovio.elredor.webplus
 {
     public static class inifile
     {
-        private static String printertouse; // printer name to use or "(predeterminada)"
-        private static String finallines;  // num of lines to feed after print
-        private static String useaccents;
-        private static String usereset; // must the printer reset before printing ?
-        private static String usecut;  // must the printer cut ??
-        private static String cutcodeset; // printer cut codes
-        private static String printerwidth; // printer width in characters
-        private static String allowimages; // allow image prints
-        private static String imagefilepath; // location of image files
-        private static String uselogo; // print images ?.
+        private static String printertouse = ""; // printer name to use or "(predeterminada)"
+        private static String finallines = "";  // num of lines to feed after print
+        private static String useaccents = "";
+        private static String usereset = ""; // must the printer reset before printing ?
+        private static String usecut = "";  // must the printer cut ??
+        private static String cutcodeset = ""; // printer cut codes
+        private static String printerwidth = ""; // printer width in characters
+        private static String allowimages = ""; // allow image prints
+        private static String imagefilepath = ""; // location of image files
+        private static String uselogo = ""; // print images ?.
 
-        private static String b64escimage;
+        private static String b64escimage = "";
         private static String user;
         private static String pass;
 
@@ -35,10 +35,7 @@ namespace com.velnovio.elredor.webplus
         public static Int32 getfinallines() { return (finallines == "") ? 4 : Int32.Parse(finallines); }
         public static void setfinallines(Int32 l) { finallines = l.ToString(); }
 
-        /// <summary>
-        /// This is true for every stored value except "1".
-        /// </summary>
-        public static Boolean getuseaccents() { return (useaccents == "" || useaccents != "1"); }
+        public static Boolean getuseaccents() { return (useaccents == "1"); }
         public static void setuseaccents(Boolean b) { useaccents = (b) ? "1" : "0"; }
 
         /// <summary>
@@ -143,8 +140,8 @@ namespace com.velnovio.elredor.webplus
                 {
                     try
                     {
-                        // Only the text between the first and second '=' is taken as the value.
-                        kvp = l.Split('=');
+                        // Everything after the first '=' is taken as the value.
+                        kvp = l.Split(new[] { '=' }, 2);
 
                         // Keys are matched case-insensitively and trimmed, but values are kept as
                         // written. Unknown keys and the "[WEBPLUS]" header fall to default, and

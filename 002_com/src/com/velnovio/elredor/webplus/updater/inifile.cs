@@ -269,11 +269,10 @@ namespace com.velnovio.elredor.webplus.updater
                     // error message.
                     try
                     {
-                        // Split on every '=', so only the part before a second '=' is kept; a
-                        // value containing '=' (such as base64 padding in b64escimage) comes back
-                        // truncated. Lines with no '=' throw on keyval[1] and are skipped by the
-                        // inner catch.
-                        keyval = l.Split( '=' );
+                        // Split at the first '=' only, so a value may hold '=' (such as base64
+                        // padding in b64escimage). Lines with no '=' throw on keyval[1] and are
+                        // skipped by the inner catch.
+                        keyval = l.Split( new[] { '=' }, 2 );
                         // Keys are matched case-insensitively and with surrounding spaces trimmed,
                         // but values are kept untrimmed, so "usecut= 1" does not read as true.
                         switch ( keyval[0].ToLower().Trim() )
