@@ -24,7 +24,7 @@ namespace com.velnovio.elredor.webplus.updater
         private List<SystemVersionChange> downloadtodolist()
         {
             SystemVersion v = getversion();
-            return getchanges(v);
+            return v == null ? null : getchanges(v);
         }
 
         private SystemVersion getversion()
