@@ -28,7 +28,6 @@ def answer(path, headers):
             headers.get("SH") != hexsha(hexsha(DATA["password"]) + hexsha(headers.get("ST", ""))):
         return {"rc": 1, "items": []}
     versions = DATA["versions"]
-    found = None
     if path == "system/version/latest/2":
         found = max(versions, key=lambda v: (v["majorversion"], v["minorversion"]), default=None)
         return {"rc": 0, "items": [version(found)]} if found else {"rc": 2, "items": []}
