@@ -4,7 +4,8 @@
 Usage: updateserver.py PORT DATAFILE. It listens on 127.0.0.1 only; the updater reaches it through
 http_proxy=http://127.0.0.1:PORT, so requests arrive in proxy form. It answers MIBRequester's four
 queries below /webplus/ from the versions in DATAFILE (JSON), checking the headers U, ST and SH as
-MIBRequester.addMIBHeaders makes them, and serves the files of DATAFILE's "files" folder below /files/.
+MIBRequester.addMIBHeaders makes them, and serves the files of DATAFILE's "files" folder below /files/,
+with their Content-Length unless DATAFILE has "lengths": false (then the closed connection ends them).
 """
 import hashlib, json, os, re, sys
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -63,7 +64,8 @@ class Handler(BaseHTTPRequestHandler):
             return
         self.send_response(200)
         self.send_header("Content-Type", kind)
-        self.send_header("Content-Length", str(len(body)))
+        if kind == "application/json" or DATA.get("lengths", True):
+            self.send_header("Content-Length", str(len(body)))
         self.end_headers()
         self.wfile.write(body)
 

@@ -65,6 +65,16 @@ public class UpdateTests
     }
 
     [Fact]
+    public void FailedDownloadsAreErrorsAndUnknownLengthsDownload()
+    {
+        string app = AppFolder();
+        List<string> titles = Run(app, DataFile("[DOWNLOAD]http://mi.updates.example:8080/files/updateserver.py > ${appdir}/descargado.py",
+            "[DOWNLOAD]http://mi.updates.example:8080/files/falta.sh > ${appdir}/falta.sh"));
+        Assert.Equal(new[] { "Error ", "Adverténcia" }, titles);
+        Assert.Equal(File.ReadAllBytes(Path.Combine(Stubs, "updateserver.py")), File.ReadAllBytes(Path.Combine(app, "descargado.py")));
+    }
+
+    [Fact]
     public void CriticalFailuresCloseTheProgram()
     {
         // The server can't be reached: one critical error, then the program ends.
@@ -128,11 +138,12 @@ public class UpdateTests
         return app;
     }
 
-    // A data file with version 3.1 whose instructions are the given ones.
+    // A data file with version 3.1 whose instructions are the given ones; its files are those of
+    // stubs/, sent without Content-Length.
     static string DataFile(params string[] changes)
     {
         string path = Path.GetTempFileName();
-        File.WriteAllText(path, "{\"login\": \"YOUR_FILE_LOGIN\", \"password\": \"YOUR_FILE_PASSWORD\", \"files\": \"" + Path.Combine(Stubs, "files") +
+        File.WriteAllText(path, "{\"login\": \"YOUR_FILE_LOGIN\", \"password\": \"YOUR_FILE_PASSWORD\", \"lengths\": false, \"files\": \"" + Stubs +
             "\", \"versions\": [{\"idsystemversion\": \"v31\", \"idsystem\": 2, \"majorversion\": 3, \"minorversion\": 1, \"release\": \"\", \"releasedate\": 0, \"urls\": []," +
             " \"changes\": [" + string.Join(", ", changes.Select(c => "\"" + c + "\"")) + "]}]}");
         return path;

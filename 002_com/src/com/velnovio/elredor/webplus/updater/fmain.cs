@@ -333,12 +333,13 @@ namespace com.velnovio.elredor.webplus.updater
                 {
                     setmaxinfofromworker("Descargando " + Path.GetFileName(url));
                     Uri uri = new Uri(url);
-                    client.DownloadFileAsync(uri, donde_guardar);
+                    var descarga = client.DownloadFileTaskAsync(uri, donde_guardar);
                     int maximum_bak = progressBar1.Maximum;
                     int step_bak = progressBar1.Step;
-                    while (client.IsBusy) { /* Espero*/ };
+                    int value_bak = progressBar1.Value;
+                    descarga.GetAwaiter().GetResult(); // Espero; una descarga fallida lanza su error
                     MessageBox.Show("Descarga finalizada");
-                    this.Invoke(new MethodInvoker(() => { progressBar1.Maximum = maximum_bak; progressBar1.Step = step_bak;  }));
+                    this.Invoke(new MethodInvoker(() => { progressBar1.Maximum = maximum_bak; progressBar1.Step = step_bak; progressBar1.Value = value_bak; }));
                 }
                 catch (Exception ex2)
                 {
@@ -354,7 +355,7 @@ namespace com.velnovio.elredor.webplus.updater
         void c_DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
         {
             this.Invoke(new MethodInvoker(() => {
-                this.progressBar1.Maximum = (int)(e.TotalBytesToReceive / 1024);
+                this.progressBar1.Maximum = (int)(Math.Max(e.TotalBytesToReceive, e.BytesReceived) / 1024);
                 this.progressBar1.Value = (int)(e.BytesReceived / 1024);
             }));
             string descarga = "Descargando " + ((float)e.BytesReceived / 1048576).ToString("0.##") + " de " +
