@@ -81,6 +81,8 @@ public class UpdateTests
         Assert.Equal(new[] { "Error crítico" }, Run(AppFolder(), null));
         // A rule with no '>'.
         Assert.Equal("Error crítico", Run(AppFolder(), DataFile("[COPY]${appdir}/falta.txt")).First());
+        // An error that ends the worker.
+        Assert.Equal(new[] { "Error crítico" }, Run(AppFolder(), DataFile("[EXECUTE]/bin/true")));
     }
 
     // Runs the updater from the folder app against a stand-in serving dataFile (none: nothing

@@ -82,7 +82,7 @@ namespace com.velnovio.elredor.webplus.updater
             string message = "ERROR " + (c?"CRÍTICO":"") + ": " + s + (c ? "\n\nLa actualización no puede continuar. Por favor póngase en contacto con atención al cliente VELNOVIO" : "" );
             MessageBox.Show(message, "Error " + (c ? "crítico" : ""), MessageBoxButtons.OK, MessageBoxIcon.Error);
             errors.Add((errors.Count()+1) + " - " + s);
-            if (c) Close();
+            if (c) this.Invoke(new MethodInvoker(() => { Close(); }));
         }
 
         private void fmain_Resize(object sender, EventArgs e)
@@ -415,7 +415,8 @@ namespace com.velnovio.elredor.webplus.updater
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.Invoke(new MethodInvoker(() => { Close(); }));
+            if (e.Error != null) error("Error excepcional durante la actualización. Error informado por el sistema: " + e.Error.Message, true);
+            else this.Invoke(new MethodInvoker(() => { Close(); }));
         }
 
         private void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
