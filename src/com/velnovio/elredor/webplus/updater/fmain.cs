@@ -77,12 +77,12 @@ namespace com.velnovio.elredor.webplus.updater
             return null;
         }
 
-        private void error(string s, bool c)
+        private void error(string s, bool critical)
         {
-            string message = "ERROR " + (c?"CRÍTICO":"") + ": " + s + (c ? "\n\nLa actualización no puede continuar. Por favor póngase en contacto con atención al cliente VELNOVIO" : "" );
-            MessageBox.Show(message, "Error " + (c ? "crítico" : ""), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            string message = "ERROR " + (critical?"CRÍTICO":"") + ": " + s + (critical ? "\n\nLa actualización no puede continuar. Por favor póngase en contacto con atención al cliente VELNOVIO" : "" );
+            MessageBox.Show(message, "Error " + (critical ? "crítico" : ""), MessageBoxButtons.OK, MessageBoxIcon.Error);
             errors.Add((errors.Count()+1) + " - " + s);
-            if (c) this.Invoke(new MethodInvoker(() => { Close(); }));
+            if (critical) this.Invoke(new MethodInvoker(() => { Close(); }));
         }
 
         private void fmain_Resize(object sender, EventArgs e)
@@ -153,10 +153,10 @@ namespace com.velnovio.elredor.webplus.updater
             }
             else
             {
-                string e2 = "";
+                string errorlist = "";
                 foreach (string error in errors)
-                    e2 += error + "\n";
-                MessageBox.Show("Actualización completada con errores no críticos. Por favor contactar con atención al cliente VELNOVIO con captura de pantalla de esta información:\n\n" + e2, "Adverténcia", MessageBoxButtons.OK,
+                    errorlist += error + "\n";
+                MessageBox.Show("Actualización completada con errores no críticos. Por favor contactar con atención al cliente VELNOVIO con captura de pantalla de esta información:\n\n" + errorlist, "Adverténcia", MessageBoxButtons.OK,
                         MessageBoxIcon.Warning);
             }
 
@@ -323,7 +323,7 @@ namespace com.velnovio.elredor.webplus.updater
         private void processDownload(string todo)
         {
             System.Net.WebClient client = new System.Net.WebClient();
-            client.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(c_DownloadProgressChanged);
+            client.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(client_DownloadProgressChanged);
             try
             {
                 string[] partes = todo.Split('>');
@@ -352,7 +352,7 @@ namespace com.velnovio.elredor.webplus.updater
             }
         }
 
-        void c_DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
+        void client_DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
         {
             this.Invoke(new MethodInvoker(() => {
                 this.progressBar1.Maximum = (int)(Math.Max(e.TotalBytesToReceive, e.BytesReceived) / 1024);
