@@ -77,10 +77,10 @@ namespace com.velnovio.elredor.webplus.updater
         private const string _URL = "http://mi.updates.example:8080/webplus/";
         private const string _SYSTEMID = "2";
 
-        private const string _GETVERSIONID = "/system/version/id/2/{majorversion}/{minorversion}/0";
-        private const string _GETLATESTVERSION = "/system/version/latest/2";
-        private const string _GETVERSIONCHANGES = "/system/version/2/{idsystemversion}";
-        private const string _GETVERSIONURL = "/system/version/urls/2/{idsystemversion}";
+        private const string _GETVERSIONID = "/system/version/id/" + _SYSTEMID + "/{majorversion}/{minorversion}/0";
+        private const string _GETLATESTVERSION = "/system/version/latest/" + _SYSTEMID;
+        private const string _GETVERSIONCHANGES = "/system/version/" + _SYSTEMID + "/{idsystemversion}";
+        private const string _GETVERSIONURL = "/system/version/urls/" + _SYSTEMID + "/{idsystemversion}";
 
 
         private const string _FILELOGIN = "YOUR_FILE_LOGIN";
@@ -143,8 +143,7 @@ namespace com.velnovio.elredor.webplus.updater
 
         public SystemVersionList getVersionId(SystemVersion V)
         {
-            string url = _GETVERSIONID;
-            HttpWebRequest www = CreateWebRequest(url.Replace("{majorversion}",V.majorversion.ToString()).Replace("{minorversion}",V.minorversion.ToString()));
+            HttpWebRequest www = CreateWebRequest(_GETVERSIONID.Replace("{majorversion}",V.majorversion.ToString()).Replace("{minorversion}",V.minorversion.ToString()));
             www = addMIBHeaders(www);
             HttpWebResponse resp = (HttpWebResponse)www.GetResponse();
             string s = "";
